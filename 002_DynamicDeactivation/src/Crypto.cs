@@ -43,7 +43,7 @@ namespace DynamicDeactivation
             var memoryStream = new MemoryStream(cipherTextBytes);
             var cryptStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
-            int decryptedByteCount = cryptStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = cryptStream.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
             memoryStream.Close();
             cryptStream.Close();
             return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);

@@ -139,7 +139,7 @@ setpass=           - Set a password for the ERA connection.";
                 try
                 {
                     G2_Server.Connection response = G2_Server.Connect(ERAHostname, ERAPort, ERAUsername, ERAPassword, ERAIsDomainUser);
-                    if (response == G2_Server.Connection.Connected)
+                    if (response == G2_Server.Connection.Success)
                     {
                         writeLog("Connected to ERA Server.");
 
@@ -188,11 +188,11 @@ setpass=           - Set a password for the ERA connection.";
                     }
                     else
                     {
-                        if (response == G2_Server.Connection.ServerConnected)
+                        if (response == G2_Server.Connection.ConnectionFailure)
                         {
                             writeLog("Connection failed. Please check ERA Hostname and Port and try again.");
                         }
-                        else if (response == G2_Server.Connection.Unauthorized)
+                        else if (response == G2_Server.Connection.AuthFailure)
                         {
                             writeLog("Authentication Failed. Please check username and password and try again.");
                         }

@@ -7,12 +7,33 @@ using System.Threading;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Data;
+using System.IO;
+using Microsoft.VisualBasic.FileIO;
 
 namespace EraApiWrapper
 {
     public partial class G2_Server
     {
         private static KeepAliveTimer keepAliveTimer = null;
+
+        /// <summary>
+        /// What Connect returns
+        /// </summary>
+        public enum Connection
+        {
+            Exists,
+            ServerApiLoadFailure,
+            ConnectionFailure,
+            CertFailure,
+            AuthFailure,
+            Success
+        }
+
+        // Report symbol data types and filter operators of the server's reports
+        private const int SymbolDataTypeUuid = 2;
+        private const int SymbolDataTypeTime = 3;
+        private const int OperatorEqual = 1;
+        private const int OperatorGreaterOrEqual = 2;
         
         /// <summary>
         /// Start or stop the keep alive timer
@@ -228,9 +249,105 @@ namespace EraApiWrapper
             return queryDatabaseTable(tablename, parsedDate, UUIDFilter);
         }
 
+        /// <summary>
+        /// Read a table of the server's reports
+        /// </summary>
+        /// <param name="tablename">Table whose columns are read, such as client</param>
+        /// <param name="filterDate">After DateTime.MinValue, keep rows whose time is at or after it</param>
+        /// <param name="UUIDFilter">If set, keep the row of that uuid</param>
+        /// <returns></returns>
+        public static DataTable queryDatabaseTable(string tablename, DateTime filterDate, string UUIDFilter)
+        {
+            string reply = Query("Era.Common.NetworkMessage.ConsoleApi.Reports.RpcGetAllSymbolsRequest");
+            G2_Native_Classes.Symbols.RpcGetAllSymbolsResponse allSymbols = JsonConvert.DeserializeObject<G2_Native_Classes.Symbols.RpcGetAllSymbolsResponseRoot>(reply).RpcGetAllSymbolsResponse;
+            if (allSymbols == null)
+            {
+                throw new G2_Exception("Could not read the report symbols: " + replyMessage(reply));
+            }
+
+            List<G2_Native_Classes.Symbols.Symbol> symbols = allSymbols.symbols.FindAll(s => s.default_label.literal.StartsWith(tablename + "."));
+            if (symbols.Count == 0)
+            {
+                throw new G2_Exception("Unknown table: " + tablename);
+            }
+
+            DataTable table = new DataTable(tablename);
+            G2_Native_Classes.JSON_RpcGenerateReportRequest.Data data = new G2_Native_Classes.JSON_RpcGenerateReportRequest.Data();
+            data.used_symbol = new List<G2_Native_Classes.JSON_RpcGenerateReportRequest.UsedSymbol>();
+            data.filter = new List<G2_Native_Classes.JSON_RpcGenerateReportRequest.Filter>();
+            foreach (G2_Native_Classes.Symbols.Symbol symbol in symbols)
+            {
+                data.used_symbol.Add(new G2_Native_Classes.JSON_RpcGenerateReportRequest.UsedSymbol { column_id = table.Columns.Count, symbol_id = symbol.symbol_id });
+                table.Columns.Add(symbol.default_label.literal.Substring(tablename.Length + 1));
+            }
+
+            if (filterDate > DateTime.MinValue)
+            {
+                G2_Native_Classes.JSON_RpcGenerateReportRequest.ValTimeDate date = new G2_Native_Classes.JSON_RpcGenerateReportRequest.ValTimeDate
+                {
+                    year = filterDate.Year, month = filterDate.Month, day = filterDate.Day,
+                    hour = filterDate.Hour, minute = filterDate.Minute, second = filterDate.Second
+                };
+                data.filter.Add(new G2_Native_Classes.JSON_RpcGenerateReportRequest.Filter
+                {
+                    symbol_id = symbols.Find(s => s.symbol_data_type == SymbolDataTypeTime).symbol_id,
+                    used_operator = OperatorGreaterOrEqual,
+                    operand = new G2_Native_Classes.JSON_RpcGenerateReportRequest.Operand { val_time_date = new List<G2_Native_Classes.JSON_RpcGenerateReportRequest.ValTimeDate> { date } }
+                });
+            }
+
+            if (!String.IsNullOrEmpty(UUIDFilter))
+            {
+                data.filter.Add(new G2_Native_Classes.JSON_RpcGenerateReportRequest.Filter
+                {
+                    symbol_id = symbols.Find(s => s.symbol_data_type == SymbolDataTypeUuid).symbol_id,
+                    used_operator = OperatorEqual,
+                    operand = new G2_Native_Classes.JSON_RpcGenerateReportRequest.Operand { val_uuid = new List<G2_Native_Classes.JSON_RpcGenerateReportRequest.ValUuid> { new G2_Native_Classes.JSON_RpcGenerateReportRequest.ValUuid { uuid = UUIDFilter } } }
+                });
+            }
+
+            using (ERARequest r = new ERARequest("Era.Common.NetworkMessage.ConsoleApi.Reports.RpcGenerateReportRequest", false))
+            {
+                r.AddProperty("reportTemplate", new G2_Native_Classes.JSON_RpcGenerateReportRequest.ReportTemplate { data = data });
+                reply = r.Process().ToString();
+            }
+
+            List<JToken> matches = new List<JToken>();
+            FindTokens(JToken.Parse(reply), "RpcGenerateReportResponse", matches);
+            if (matches.Count == 0 || !isObject(matches[0]))
+            {
+                throw new G2_Exception("Could not generate the report: " + replyMessage(reply));
+            }
+
+            string csv = matches[0].ToObject<G2_Native_Classes.JSON_RpcGenerateReportResponse.ReportCSVResponse>().reportCSV;
+            using (TextFieldParser parser = new TextFieldParser(new StringReader(csv)))
+            {
+                parser.SetDelimiters(",");
+                parser.HasFieldsEnclosedInQuotes = true;
+                parser.ReadFields(); // header row
+                while (!parser.EndOfData)
+                {
+                    table.Rows.Add(parser.ReadFields());
+                }
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The message of a refusal, such as {"RpcRemoveComputerException": {"message": "..."}}
+        /// </summary>
+        private static string replyMessage(string reply)
+        {
+            List<JToken> matches = new List<JToken>();
+            FindTokens(JToken.Parse(reply), "message", matches);
+            return matches.Count > 0 ? matches[0].ToString() : "no message";
+        }
+
     }
 
-
-
-
+    public class KeepAliveTimer
+    {
+        public Boolean TimerCanceled { get; set; }
+        public Timer TimerReference { get; set; }
+    }
 }

@@ -1,4 +1,3 @@
-using com.calsabex.era.api.wrapper.Structures.Wrapper;
 using System;
 using System.Data;
 using System.Runtime.InteropServices;
