@@ -79,7 +79,7 @@ namespace Security.Tests
         {
             Assert.Equal(G2_Server.Connection.AuthFailure, G2_Server.Connect("localhost", 2223, "Administrator", "wrong"));
 
-            Assert.Contains("Not logged in", Assert.Throws<G2_Exception>(() => G2_Server.queryDatabaseTable("client")).Message);
+            Assert.Contains("The ServerApi library is not initialised", Assert.Throws<G2_Exception>(() => G2_Server.queryDatabaseTable("client")).Message);
             Assert.Throws<G2_Exception>(() => G2_Server.Activation.deactivateClients(new[] { StandIn.LabPc01 }));
             Assert.Throws<G2_Exception>(() => G2_Server.Client.removeComputerRequest(StandIn.LabPc01));
             Assert.Contains(StandIn.LabPc01, standIn.State);

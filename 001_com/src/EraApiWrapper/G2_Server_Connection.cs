@@ -116,6 +116,7 @@ namespace EraApiWrapper
 
                 if (r.Process().ContainsFalse())
                 {
+                    Disconnect();
                     return Connection.ConnectionFailure;
                 }
             }
@@ -127,6 +128,7 @@ namespace EraApiWrapper
 
                 if (!r.Process().ContainsTrue())
                 {
+                    Disconnect();
                     return Connection.CertFailure;
                 }
             }
@@ -142,6 +144,7 @@ namespace EraApiWrapper
 
                 if (r.Process().Contains("RpcAuthLoginException"))
                 {
+                    Disconnect();
                     return Connection.AuthFailure;
                 }
 

@@ -69,108 +69,115 @@ namespace com.calsabex.era.api.wrapper
             var finalTable = new DataTable(tableName);
             IntPtr qPtr = query.Query_New();
 
-            query.Query_SetTable(qPtr, tableName);
-
-            // An empty columnNames array selects all columns; a single "*" also does, through
-            // DatabaseQuery_SetColumns.
-            if (columnNames.Length > 0)
-            {
-                query.DatabaseQuery_SetColumns(qPtr, columnNames);
-            }
-            else
-            {
-                query.Query_SetAllColumns(qPtr);
-            }
-
-            // Empty condition arrays are skipped, so the native query gets no filter of that kind.
-            if (conditionsAnd.Length > 0)
-            {
-                query.DatabaseQuery_SetConditionsAnd(qPtr, conditionsAnd);
-            }
-
-            if (conditionsOr.Length > 0)
-            {
-                query.DatabaseQuery_SetConditionsOr(qPtr, conditionsOr);
-            }
-
-
-
-            // The count is taken before the query is opened and checked against the rows read at
-            // the end.
-            UInt32 expectedRecordCount = query.GetCount(qPtr);
-
-
-            OpenQuery_Ptr = query.OpenQuery(qPtr);
-            // The reader struct gives the column count and a pointer to the column array used for
-            // the headers.
-            results_TableReader = (eraTableReader)Marshal.PtrToStructure(OpenQuery_Ptr, typeof(eraTableReader));
-
-            for (int i = 0; i < (Int64)results_TableReader.columns_count; i++)
-            {
-               
-                // Pointer entries are read with a 4-byte stride, which matches pointer size only
-                // in a 32-bit process. Each column entry holds its name pointer at offset 4; for
-                // column 2 the entry is read at columns+8, and the name pointer at entry+4.
-                headerName = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(Marshal.ReadIntPtr(results_TableReader.columns, i*4), 4));
-
-                DataColumn column = new DataColumn(headerName, typeof(string));
-                finalTable.Columns.Add(column);
-            }
-
-            // A NullReferenceException from the first ReadRow is taken to mean no rows, so the
-            // handles are freed and an empty table with headers is returned.
+            // The handles are freed in the finally block, also when a step below throws.
             try
             {
-                results_TableRow = query.ReadRow(OpenQuery_Ptr);
-            }
-            catch (NullReferenceException)
-            {
-                query.CloseQuery(OpenQuery_Ptr);
-                query.Query_Delete(qPtr);
-                return finalTable;
-            }
+                query.Query_SetTable(qPtr, tableName);
 
-            // Reads rows until ReadRow throws NullReferenceException. Other exceptions leave the
-            // loop without reaching CloseQuery or Query_Delete.
-            for (;;)
-            {
-                DataRow row = finalTable.NewRow();
-                for (int i = 0; i < (Int64)results_TableRow.prettyFields_count; i++)
+                // An empty columnNames array selects all columns; a single "*" also does, through
+                // DatabaseQuery_SetColumns.
+                if (columnNames.Length > 0)
                 {
-                    // Field pointers use the same 4-byte stride as the headers; field 3 is read at
-                    // prettyFields+12.
-                    fieldContents = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(results_TableRow.prettyFields, i*4));
-                    // Fields are stored by position, so each row must not have more fields than
-                    // there are header columns.
-                    row[i] = fieldContents.ToString();
+                    query.DatabaseQuery_SetColumns(qPtr, columnNames);
+                }
+                else
+                {
+                    query.Query_SetAllColumns(qPtr);
                 }
 
-                finalTable.Rows.Add(row);
+                // Empty condition arrays are skipped, so the native query gets no filter of that kind.
+                if (conditionsAnd.Length > 0)
+                {
+                    query.DatabaseQuery_SetConditionsAnd(qPtr, conditionsAnd);
+                }
 
+                if (conditionsOr.Length > 0)
+                {
+                    query.DatabaseQuery_SetConditionsOr(qPtr, conditionsOr);
+                }
+
+
+
+                // The count is taken before the query is opened and checked against the rows read at
+                // the end.
+                UInt32 expectedRecordCount = query.GetCount(qPtr);
+
+
+                OpenQuery_Ptr = query.OpenQuery(qPtr);
+                // The reader struct gives the column count and a pointer to the column array used for
+                // the headers.
+                results_TableReader = (eraTableReader)Marshal.PtrToStructure(OpenQuery_Ptr, typeof(eraTableReader));
+
+                for (int i = 0; i < (Int64)results_TableReader.columns_count; i++)
+                {
+               
+                    // Pointer entries are read with a pointer-sized stride. Each column entry holds its
+                    // name pointer at offset IntPtr.Size, 4 in a 32-bit process and 8 in a 64-bit one;
+                    // there, for column 2 the entry is read at columns+16, and the name pointer at entry+8.
+                    headerName = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(Marshal.ReadIntPtr(results_TableReader.columns, i*IntPtr.Size), IntPtr.Size));
+
+                    DataColumn column = new DataColumn(headerName, typeof(string));
+                    finalTable.Columns.Add(column);
+                }
+
+                // A NullReferenceException from the first ReadRow is taken to mean no rows, so the
+                // handles are freed and an empty table with headers is returned.
                 try
                 {
                     results_TableRow = query.ReadRow(OpenQuery_Ptr);
                 }
                 catch (NullReferenceException)
                 {
-                    break;
+                    return finalTable;
+                }
+
+                // Reads rows until ReadRow throws NullReferenceException. Other exceptions leave the
+                // loop and the method, and the finally block still calls CloseQuery and Query_Delete.
+                for (;;)
+                {
+                    DataRow row = finalTable.NewRow();
+                    for (int i = 0; i < (Int64)results_TableRow.prettyFields_count; i++)
+                    {
+                        // Field pointers use the same pointer-sized stride as the headers; in a 64-bit
+                        // process field 3 is read at prettyFields+24.
+                        fieldContents = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(results_TableRow.prettyFields, i*IntPtr.Size));
+                        // Fields are stored by position, so each row must not have more fields than
+                        // there are header columns.
+                        row[i] = fieldContents.ToString();
+                    }
+
+                    finalTable.Rows.Add(row);
+
+                    try
+                    {
+                        results_TableRow = query.ReadRow(OpenQuery_Ptr);
+                    }
+                    catch (NullReferenceException)
+                    {
+                        break;
+                    }
+                }
+
+                // A mismatch, such as 10 expected and 9 read, throws instead of returning a partial
+                // table.
+                if (expectedRecordCount == finalTable.Rows.Count)
+                {
+                    return finalTable;
+
+                }
+                else
+                {
+                    throw new Exception("Failed to get full data set from ERA Server. Number of rows expected: " + expectedRecordCount + " Number of rows returned: " + finalTable.Rows.Count);
                 }
             }
-
-            // The reader is closed before the query it came from is deleted.
-            query.CloseQuery(OpenQuery_Ptr);
-            query.Query_Delete(qPtr);
-
-            // A mismatch, such as 10 expected and 9 read, throws instead of returning a partial
-            // table.
-            if (expectedRecordCount == finalTable.Rows.Count)
+            finally
             {
-                return finalTable;
-
-            }
-            else
-            {
-                throw new Exception("Failed to get full data set from ERA Server. Number of rows expected: " + expectedRecordCount + " Number of rows returned: " + finalTable.Rows.Count);
+                // The reader is closed before the query it came from is deleted.
+                if (OpenQuery_Ptr != IntPtr.Zero)
+                {
+                    query.CloseQuery(OpenQuery_Ptr);
+                }
+                query.Query_Delete(qPtr);
             }
         }
 
@@ -440,60 +447,77 @@ namespace com.calsabex.era.api.wrapper
 
                 var finalTable = new DataTable(tablename);
 
-                OpenQuery_Ptr = OpenQuery(qPtr);
-                results_TableReader = (eraTableReader)Marshal.PtrToStructure(OpenQuery_Ptr, typeof(eraTableReader));
-
-                for (int i = 0; i < (Int64)results_TableReader.columns_count; i++)
-                {
-
-                    // Same 4-byte stride and name offset 4 as the header read in
-                    // QueryTableAsDataTable.
-                    headerName = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(Marshal.ReadIntPtr(results_TableReader.columns, i * 4), 4));
-
-                    DataColumn column = new DataColumn(headerName, typeof(string));
-                    finalTable.Columns.Add(column);
-                }
-
-                // A NullReferenceException here means no rows; the headers alone are returned.
+                // The handles are freed in the finally block, also when a step below throws.
                 try
                 {
-                    results_TableRow = ReadRow(OpenQuery_Ptr);
-                }
-                catch (NullReferenceException)
-                {
-                    CloseQuery(OpenQuery_Ptr);
-                    Query_Delete(qPtr);
-                    return finalTable;
-                }
+                    // The count is taken before the query is opened and checked against the rows
+                    // read at the end, as in QueryTableAsDataTable.
+                    UInt32 expectedRecordCount = GetCount(qPtr);
 
-                // Same end-of-rows rule as QueryTableAsDataTable: the loop stops on
-                // NullReferenceException from ReadRow.
-                for (; ; )
-                {
-                    DataRow row = finalTable.NewRow();
-                    for (int i = 0; i < (Int64)results_TableRow.prettyFields_count; i++)
+                    OpenQuery_Ptr = OpenQuery(qPtr);
+                    results_TableReader = (eraTableReader)Marshal.PtrToStructure(OpenQuery_Ptr, typeof(eraTableReader));
+
+                    for (int i = 0; i < (Int64)results_TableReader.columns_count; i++)
                     {
-                        fieldContents = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(results_TableRow.prettyFields, i*4));
-                        row[i] = fieldContents.ToString();
+
+                        // Same pointer-sized stride and name offset as the header read in
+                        // QueryTableAsDataTable.
+                        headerName = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(Marshal.ReadIntPtr(results_TableReader.columns, i * IntPtr.Size), IntPtr.Size));
+
+                        DataColumn column = new DataColumn(headerName, typeof(string));
+                        finalTable.Columns.Add(column);
                     }
 
-                    finalTable.Rows.Add(row);
-
+                    // A NullReferenceException here means no rows; the headers alone are returned.
                     try
                     {
                         results_TableRow = ReadRow(OpenQuery_Ptr);
                     }
                     catch (NullReferenceException)
                     {
-                        break;
+                        return finalTable;
                     }
+
+                    // Same end-of-rows rule as QueryTableAsDataTable: the loop stops on
+                    // NullReferenceException from ReadRow.
+                    for (; ; )
+                    {
+                        DataRow row = finalTable.NewRow();
+                        for (int i = 0; i < (Int64)results_TableRow.prettyFields_count; i++)
+                        {
+                            fieldContents = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(results_TableRow.prettyFields, i*IntPtr.Size));
+                            row[i] = fieldContents.ToString();
+                        }
+
+                        finalTable.Rows.Add(row);
+
+                        try
+                        {
+                            results_TableRow = ReadRow(OpenQuery_Ptr);
+                        }
+                        catch (NullReferenceException)
+                        {
+                            break;
+                        }
+                    }
+
+                    // A mismatch, such as a ReadRow that fails midway, throws instead of returning
+                    // a partial table.
+                    if (expectedRecordCount != finalTable.Rows.Count)
+                    {
+                        throw new Exception("Failed to get full data set from ERA Server. Number of rows expected: " + expectedRecordCount + " Number of rows returned: " + finalTable.Rows.Count);
+                    }
+                    return finalTable;
                 }
-
-                // Frees the reader, then the query.
-                CloseQuery(OpenQuery_Ptr);
-                Query_Delete(qPtr);
-
-                return finalTable;
+                finally
+                {
+                    // Frees the reader, then the query.
+                    if (OpenQuery_Ptr != IntPtr.Zero)
+                    {
+                        CloseQuery(OpenQuery_Ptr);
+                    }
+                    Query_Delete(qPtr);
+                }
             }
         }
     }

@@ -66,12 +66,13 @@ namespace com.calsabex.era.api.wrapper
                     results.Rows[(int) iter]["license_partnerid"] = licenseData.distGuid;
                 }
 
+                LicenseInfo_Delete(licenseInfo);
                 return results;
             }
             else
             {
-                // Failure throws with the native message; on success the native info is not passed
-                // to LicenseInfo_Delete here.
+                // Failure throws with the native message; on success the native info is passed to
+                // LicenseInfo_Delete once its rows are read.
                 throw new Exception(errors.GetErrorMessage(errCode));
             }
         }

@@ -48,13 +48,12 @@ namespace com.calsabex.era.api.wrapper
 
 
             UInt32 errCode = era_EncryptPassword(encryptionType, Utils.GetBytes(password), ref encrypted);
-            // The result is read before errCode is checked, so this read also runs when the call
-            // fails.
-            encryptedPass = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(encrypted, 0));
 
-            // Only a success code returns the text; any other code throws with the native message.
+            // Only a success code reads and returns the text; any other code throws with the
+            // native message.
             if (errCode == ErrorCodes.ERAERROR_SUCCESS)
             {
+                encryptedPass = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(encrypted, 0));
                 return encryptedPass;
             }
             else
