@@ -11,6 +11,9 @@ namespace DynamicDeactivation
 {
     class Program
     {
+        // Passphrase of the stored RAPassword: the environment variable DYNAMICDEACTIVATION_PASSPHRASE, else the built-in one
+        private static readonly string passPhrase = Environment.GetEnvironmentVariable("DYNAMICDEACTIVATION_PASSPHRASE") ?? "PASSPHRASE_PLACEHOLDER";
+
         static void Main(string[] args)
         {
             if (args.Length == 0) { return; }
@@ -66,7 +69,7 @@ setpass=           - Set a password for the ERA connection.";
             //decrypt a string
             if (!String.IsNullOrEmpty(args_decrypt))
             {
-                Console.Write(Crypto.decryptString(args_decrypt, "PASSPHRASE_PLACEHOLDER"));
+                Console.Write(Crypto.decryptString(args_decrypt, passPhrase));
                 Environment.Exit(-1);
             }
 
@@ -94,7 +97,8 @@ setpass=           - Set a password for the ERA connection.";
                 if (xmlRoot.Name == "Connections") //Connection parameters
                 {
                     foreach (XmlNode param in xmlRoot.ChildNodes)
-                    {                        
+                    {
+                        if (param.NodeType != XmlNodeType.Element) { continue; }
                         switch (param.Attributes["NAME"].Value)
                         {
                             case "RAServer":
@@ -112,11 +116,11 @@ setpass=           - Set a password for the ERA connection.";
                             case "RAPassword":
                                 if (isSetPassword)
                                 {
-                                    param.Attributes["VALUE"].Value = Crypto.encryptString(password, "PASSPHRASE_PLACEHOLDER");
+                                    param.Attributes["VALUE"].Value = Crypto.encryptString(password, passPhrase);
                                     configFile.Save(arg_configFile);
                                     Environment.Exit(0);
                                 }
-                                ERAPassword = Crypto.decryptString(param.Attributes["VALUE"].Value, "PASSPHRASE_PLACEHOLDER");
+                                ERAPassword = Crypto.decryptString(param.Attributes["VALUE"].Value, passPhrase);
                                 break;
                             case "RAIsDomainUser":
                                 if (!Boolean.TryParse(param.Attributes["VALUE"].Value, out ERAIsDomainUser))
@@ -141,50 +145,55 @@ setpass=           - Set a password for the ERA connection.";
                     G2_Server.Connection response = G2_Server.Connect(ERAHostname, ERAPort, ERAUsername, ERAPassword, ERAIsDomainUser);
                     if (response == G2_Server.Connection.Success)
                     {
-                        writeLog("Connected to ERA Server.");
-
-                        if (runMode == "deactivate") { writeLog("Deactivation Enabled"); }
-                        else { Console.WriteLine("Server Connection Sucessful"); }
-                        //Connection Sucessful
-                        DataTable ContextsNotEqual = G2_Server.queryDatabaseTable("client", "", null);
-
-                        foreach (DataRow client in ContextsNotEqual.Rows)
+                        try
                         {
-                            if (checkParams(client, ref searchParameters))
-                            {
-                                DateTime temp = new DateTime();
-                                DateTime.TryParse(client["last_connected"].ToString(), out temp);
-                                if (runMode == "deactivate")
-                                {
-                                    deactivate.Add(client["id"].ToString().ToLower());
-                                    writeLog("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
-                                }
-                                else
-                                {
-                                    Console.WriteLine("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
-                                }
-                            }                                                 
-                        }
+                            writeLog("Connected to ERA Server.");
 
-                        if (runMode == "deactivate" && deactivate.Count > 0) //Checking query to ensure we have enough data to request deactivation.
+                            if (runMode == "deactivate") { writeLog("Deactivation Enabled"); }
+                            else { Console.WriteLine("Server Connection Sucessful"); }
+                            //Connection Sucessful
+                            DataTable ContextsNotEqual = G2_Server.queryDatabaseTable("client", "", null);
+
+                            foreach (DataRow client in ContextsNotEqual.Rows)
+                            {
+                                if (checkParams(client, ref searchParameters))
+                                {
+                                    DateTime temp = new DateTime();
+                                    DateTime.TryParse(client["last_connected"].ToString(), out temp);
+                                    if (runMode == "deactivate")
+                                    {
+                                        deactivate.Add(client["id"].ToString().ToLower());
+                                        writeLog("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
+                                    }
+                                    else
+                                    {
+                                        Console.WriteLine("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
+                                    }
+                                }                                                 
+                            }
+
+                            if (runMode == "deactivate" && deactivate.Count > 0) //Checking query to ensure we have enough data to request deactivation.
+                            {
+                                try
+                                {
+                                    writeLog("Deactivating clients.");
+                                    G2_Server.Activation.deactivateClients(deactivate.ToArray());
+                                    writeLog("Deactivating clients complete.");
+                                    writeLog("Removing client records from ERA.");
+                                    foreach (string computer_id in deactivate.ToArray()) { G2_Server.Client.removeComputerRequest(computer_id); }
+                                    writeLog("Removing client records from ERA complete.");
+                                }
+                                catch (Exception ex)
+                                {            
+                                    writeLog("Error occurred while deactivating clients: " + ex.Message);
+                                }
+                            }
+                        }
+                        finally
                         {
-                            try
-                            {
-                                writeLog("Deactivating clients.");
-                                G2_Server.Activation.deactivateClients(deactivate.ToArray());
-                                writeLog("Deactivating clients complete.");
-                                writeLog("Removing client records from ERA.");
-                                foreach (string computer_id in deactivate.ToArray()) { G2_Server.Client.removeComputerRequest(computer_id); }
-                                writeLog("Removing client records from ERA complete.");
-                            }
-                            catch (Exception ex)
-                            {            
-                                writeLog("Error occurred while deactivating clients: " + ex.Message);
-                            }
+                            //Disconnect from ERA
+                            G2_Server.Disconnect();
                         }
-
-                        //Disconnect from ERA
-                        G2_Server.Disconnect();
                     }
                     else
                     {
@@ -225,6 +234,7 @@ setpass=           - Set a password for the ERA connection.";
 
             foreach (XmlNode comparison in searchParameters.ChildNodes)
             {
+                if (comparison.NodeType != XmlNodeType.Element) { continue; }
                 string comparisonType = comparison.Attributes["TYPE"].Value;
                 switch (comparisonType)
                 {
@@ -261,7 +271,7 @@ setpass=           - Set a password for the ERA connection.";
 
         private static void writeLog(string message, params Object[] args)
         {
-            String log = String.Format(message, args);
+            String log = args.Length == 0 ? message : String.Format(message, args);
             File.AppendAllText("dynamicdeactivation.log", "\r\n" + DateTime.Now.ToString() + ": " + log);
         }
     }

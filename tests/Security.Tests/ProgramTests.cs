@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -52,6 +53,25 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SetpassWithOwnPassphrase_StoresWhatOnlyThatPassphraseDecrypts()
+        {
+            try
+            {
+                Environment.SetEnvironmentVariable("DYNAMICDEACTIVATION_PASSPHRASE", "own passphrase");
+                StandIn standIn = WithPassword();
+                string stored = Regex.Match(File.ReadAllText(standIn.ConfigPath), "RAPassword\" VALUE=\"([^\"]+)\"").Groups[1].Value;
+
+                Assert.Contains("Found: LAB-PC-01 ", standIn.Run("config=dynamicdeactivation.config"));
+                Environment.SetEnvironmentVariable("DYNAMICDEACTIVATION_PASSPHRASE", null);
+                Assert.NotEqual("secret", standIn.Run("decrypt=" + stored));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DYNAMICDEACTIVATION_PASSPHRASE", null);
+            }
+        }
+
+        [Fact]
         public void HelpAndArguments()
         {
             StandIn standIn = new StandIn();
@@ -85,6 +105,7 @@ namespace Security.Tests
         [InlineData("VALUE=\"Administrator\"", "VALUE=\"\"", "Parameters Missing", 0)]
         [InlineData("VALUE=\"-43200\"", "VALUE=\"a month\"", "Server Connection Sucessful", 0)]
         [InlineData("TYPE=\"regex\"", "TYPE=\"wildcard\"", "Found: OFFICE-PC-01 ", 2)]
+        [InlineData("\" />", "\" /><!-- a comment after each entry -->", "Found: LAB-PC-01 ", 1)]
         public void ConfigRules(string from, string to, string expected, int found)
         {
             StandIn standIn = WithPassword();
