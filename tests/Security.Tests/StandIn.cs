@@ -41,7 +41,7 @@ namespace Security.Tests
                 "{\"uuid\": \"" + LabPc01 + "\", \"name\": \"LAB-PC-01\", \"lastConnected\": \"" + old + "\", \"activated\": true}," +
                 "{\"uuid\": \"" + LabPc02 + "\", \"name\": \"LAB-PC-02\", \"lastConnected\": \"" + recent + "\", \"activated\": true}," +
                 "{\"uuid\": \"" + OfficePc01 + "\", \"name\": \"OFFICE-PC-01\", \"lastConnected\": \"" + old + "\", \"activated\": true}]}");
-            File.Copy(Path.Combine(RepositoryRoot(), "002_DynamicDeactivation", "dynamicdeactivation.config"), ConfigPath);
+            File.Copy(Path.Combine(RepositoryRoot(), "DynamicDeactivation", "dynamicdeactivation.config"), ConfigPath);
         }
 
         /// <summary>
