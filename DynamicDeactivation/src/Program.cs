@@ -152,22 +152,22 @@ setpass=           - Set a password for the ERA connection.";
                             if (runMode == "deactivate") { writeLog("Deactivation Enabled"); }
                             else { Console.WriteLine("Server Connection Sucessful"); }
                             //Connection Sucessful
-                            DataTable ContextsNotEqual = G2_Server.queryDatabaseTable("client", "", null);
+                            DataTable clients = G2_Server.queryDatabaseTable("client", "", null);
 
-                            foreach (DataRow client in ContextsNotEqual.Rows)
+                            foreach (DataRow client in clients.Rows)
                             {
                                 if (checkParams(client, ref searchParameters))
                                 {
-                                    DateTime temp = new DateTime();
-                                    DateTime.TryParse(client["last_connected"].ToString(), out temp);
+                                    DateTime lastConnected = new DateTime();
+                                    DateTime.TryParse(client["last_connected"].ToString(), out lastConnected);
                                     if (runMode == "deactivate")
                                     {
                                         deactivate.Add(client["id"].ToString().ToLower());
-                                        writeLog("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
+                                        writeLog("Found: " + client["client_name"].ToString() + " " + lastConnected.ToLocalTime().ToString());
                                     }
                                     else
                                     {
-                                        Console.WriteLine("Found: " + client["client_name"].ToString() + " " + temp.ToLocalTime().ToString());
+                                        Console.WriteLine("Found: " + client["client_name"].ToString() + " " + lastConnected.ToLocalTime().ToString());
                                     }
                                 }                                                 
                             }
