@@ -34,9 +34,8 @@ namespace com.calsabex.era.api.wrapper
 
             errCode = era_GetErrorMessage(errorCode, err, ref buffer);
 
-            errMessage = "";
             // The whole buffer is decoded as UTF-16 and the trailing NUL characters are trimmed.
-            errMessage += Encoding.Unicode.GetString(err).Trim('\0');
+            errMessage = Encoding.Unicode.GetString(err).Trim('\0');
 
             if (errCode == ErrorCodes.ERAERROR_SUCCESS)
             {
@@ -63,8 +62,7 @@ namespace com.calsabex.era.api.wrapper
 
             era_GetCurrentThreadLastErrorMessage(err);
 
-            errMessage = "";
-            errMessage += Encoding.Unicode.GetString(err).Trim('\0');
+            errMessage = Encoding.Unicode.GetString(err).Trim('\0');
 
             return errMessage;
         }

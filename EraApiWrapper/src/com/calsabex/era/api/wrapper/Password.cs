@@ -44,7 +44,6 @@ namespace com.calsabex.era.api.wrapper
             // The native call fills in a pointer whose first pointer-sized slot points to the
             // encrypted string.
             IntPtr encrypted = new IntPtr();
-            string encryptedPass;
 
 
             UInt32 errCode = era_EncryptPassword(encryptionType, Utils.GetBytes(password), ref encrypted);
@@ -53,8 +52,7 @@ namespace com.calsabex.era.api.wrapper
             // native message.
             if (errCode == ErrorCodes.ERAERROR_SUCCESS)
             {
-                encryptedPass = Marshal.PtrToStringAuto(Marshal.ReadIntPtr(encrypted, 0));
-                return encryptedPass;
+                return Marshal.PtrToStringAuto(Marshal.ReadIntPtr(encrypted, 0));
             }
             else
             {
